@@ -99,8 +99,8 @@ public partial class Flowfield : MonoBehaviour
 		var localPos = transform.InverseTransformPoint(worldPos);
 
 		//To IJ space
-		i = W - (int)((localPos.x + 0.5f) * W);
-		j = H - (int)((localPos.z + 0.5f) * H);
+		i = W - 1 - (int)((localPos.x + 0.5f) * W);
+		j = H - 1 - (int)((localPos.z + 0.5f) * H);
 	}
 
 	void ToWorldpos(int i, int j, out Vector3 worldPos)
@@ -586,9 +586,8 @@ public partial class Flowfield : MonoBehaviour
 
 				if (c.b >= OUT)
 				{
-					// The second test holds for every cell reaching here, so all boundary cells
-					// are set to zero.
-					if (c.b == BLOCKER || c.b >= OUT)
+					// Plain wall cells without neighbour bits are set to zero.
+					if (c.b == BLOCKER || c.b == OUT)
 					{
 						x[IX(i, j)] = 0;
 					}
