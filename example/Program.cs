@@ -135,7 +135,7 @@ public class Level2
 		GameObject sampler = Obj("Sampler", null, new Vector3(-10, 1, 0), one);
 		sampler.AddComponent<Sampler>().FlowField = flow;
 
-		GameObject main = Obj("Main Camera", null, new Vector3(0, 20, -25), one);
+		GameObject main = Obj("Main Camera", null, new Vector3(0, 20, -24), one);
 		main.tag = "MainCamera";
 		main.transform.LookAt(Vector3.zero);
 		main.AddComponent<Camera>();
