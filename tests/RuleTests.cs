@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using XInputDotNetPure;
 using Xunit;
@@ -133,6 +134,28 @@ public class RuleTests
 		Play.Frames(100);
 		Assert.Null(level.Enemy.GetComponent<Turret>().Target);
 		Assert.True(Play.Shells() <= shells);
+	}
+
+	[Fact]
+	public void Trees_stand_on_no_slope_and_nothing_below_miny()
+	{
+		Play.Level();
+		Level2.Box("High", null, new Vector3(26, 2, 30), new Vector3(4, 4, 4), "Ground").SetActive(true);
+		Level2.Box("Low", null, new Vector3(30, 0, 30), new Vector3(4, 2, 4), "Ground").SetActive(true);
+		GameObject slope = Level2.Box("Slope", null, new Vector3(34, 5, 30), new Vector3(4, 0.2f, 4), "Ground");
+		slope.transform.rotation = Quaternion.Euler(0, 0, 70);
+		slope.SetActive(true);
+		GameObject area = Level2.Obj("Area", null, new Vector3(30, 5, 30), new Vector3(12, 10, 4));
+		TreeGenerator trees = area.AddComponent<TreeGenerator>();
+		trees.gridX = trees.gridZ = 8;
+		trees.groundLayers = 1 << LayerMask.NameToLayer("Ground");
+		trees.miny = 2;
+		trees.prefabs = new[] { PlayerLoop.Prefab("Tree") };
+		area.SetActive(true);
+		Play.Frames(1);
+		Transform holder = GameObject.FindGameObjectsWithTag("Untagged").Single(o => o.name == "AreaInstances").transform;
+		for (int i = 0; i < holder.childCount; i++)
+			Assert.Equal(4, holder.GetChild(i).position.y, 3);
 	}
 
 	/// <summary>An 8 x 8 field, unturned at the origin, whose cell (i, j) lies at x = 3.5 - i, z = 3.5 - j.</summary>
