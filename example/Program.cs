@@ -119,6 +119,7 @@ public class Level2
 		turret.TargetLayer = 1 << LayerMask.NameToLayer("Boat");
 		turret.FiringSpeed = 1;
 		turret.ProjectilStrength = 20;
+		turret.PreCalculate = 0.5f;
 		turret.Projectile = Shell("EnemyShell", 1);
 		Damage enemyDamage = enemy.AddComponent<Damage>();
 		enemyDamage.HP = 30;

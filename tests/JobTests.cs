@@ -42,13 +42,20 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Upside_down_the_boat_takes_keel_up_damage_each_tick()
+	public void Upside_down_the_boat_takes_keel_up_damage_each_tick_and_upright_resets_the_timer()
 	{
 		Level2 level = Play.Level();
+		Damage damage = level.Boat.GetComponent<Damage>();
 		Play.Park(level);
 		level.Boat.transform.rotation = Quaternion.Euler(180, 0, 0);
-		Play.Frames(101);
-		Assert.Equal(100 - 34, level.Boat.GetComponent<Damage>().CurrentHP);
+		Play.Frames(90);
+		level.Boat.transform.rotation = Quaternion.identity;
+		Play.Frames(1);
+		level.Boat.transform.rotation = Quaternion.Euler(180, 0, 0);
+		Play.Frames(90);
+		Assert.Equal(100, damage.CurrentHP);
+		Play.Frames(11);
+		Assert.Equal(100 - 34, damage.CurrentHP);
 	}
 
 	[Fact]

@@ -14,20 +14,6 @@ public class RuleTests
 		Assert.Equal(0, boat.velocity.magnitude, 4);
 	}
 
-	[Fact]
-	public void Turning_upright_resets_the_keel_up_timer()
-	{
-		Level2 level = Play.Level();
-		Play.Park(level);
-		level.Boat.transform.rotation = Quaternion.Euler(180, 0, 0);
-		Play.Frames(90);
-		level.Boat.transform.rotation = Quaternion.identity;
-		Play.Frames(1);
-		level.Boat.transform.rotation = Quaternion.Euler(180, 0, 0);
-		Play.Frames(90);
-		Assert.Equal(100, level.Boat.GetComponent<Damage>().CurrentHP);
-	}
-
 	static int HitBoat(Level2 level, string layer, bool dealer, float speed)
 	{
 		Damage damage = level.Boat.GetComponent<Damage>();
