@@ -174,13 +174,15 @@ namespace UnityEngine
 		{
 			foreach (Rigidbody body in PlayerLoop.Live().OfType<Rigidbody>()) body.Step();
 			Collider[] all = Colliders(~0);
+			Bounds[] boxes = all.Select(c => c.bounds).ToArray();
+			Rigidbody[] bodies = all.Select(c => c.attachedRigidbody).ToArray();
 			var now = new HashSet<Tuple<Collider, Collider>>();
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Collider a = all[i], b = all[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == rb || !a.bounds.Intersects(b.bounds)) continue;
+					Rigidbody ra = bodies[i], rb = bodies[j];
+					if (ra == rb || !boxes[i].Intersects(boxes[j])) continue;
 					var pair = Tuple.Create(a, b);
 					now.Add(pair);
 					bool fresh = !touching.Contains(pair);
