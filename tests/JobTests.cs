@@ -31,11 +31,19 @@ public class JobTests
 		Level2 level = Play.Level();
 		BoatPhysics physics = level.Boat.GetComponent<BoatPhysics>();
 		level.Boat.transform.position = new Vector3(-12, 0, 0);
+		PlayerLoop.gizmos = false;
 		Play.Frames(150);
 		Assert.True(physics.IsInWater);
 		Assert.Same(level.Flowfield, physics.FlowField);
 		Assert.InRange(level.Boat.transform.position.y, -0.5f, 0.5f);
 		Assert.True(level.Boat.transform.position.x > -10, "the current runs toward +x");
+
+		// after frames without gizmos, as in a player build, only the last step's forces are drawn
+		PlayerLoop.gizmos = true;
+		Play.Frames(1);
+		int drawn = Gizmos.lines.Count;
+		Play.Frames(1);
+		Assert.Equal(Gizmos.lines.Count, drawn);
 
 		Play.Park(level);
 		Assert.False(physics.IsInWater);
@@ -92,7 +100,12 @@ public class JobTests
 		Assert.Equal(20, level.Enemy.GetComponent<Damage>().CurrentHP);
 		Assert.True(shell.rigidbody.velocity.y > 0);
 		Assert.Equal(1, shell.GetComponent<AudioSource>().plays);
-		Play.Frames(20);
+		// touching something else before it goes neither hurts it nor detonates again
+		shell.transform.position = level.Boat.transform.position;
+		Play.Frames(1);
+		Assert.Equal(100, level.Boat.GetComponent<Damage>().CurrentHP);
+		Assert.Equal(1, shell.GetComponent<AudioSource>().plays);
+		Play.Frames(19);
 		Assert.False(shell == null);
 		Play.Frames(10);
 		Assert.True(shell == null);
@@ -143,12 +156,17 @@ public class JobTests
 	{
 		Level2 level = Play.Level();
 		level.Boat.transform.position = new Vector3(0, 0, 2);
+		level.Enemy.transform.rotation = Quaternion.Euler(0, 90, 0);
 		Play.Frames(30);
 		Turret turret = level.Enemy.GetComponent<Turret>();
 		Assert.Same(level.Boat.transform, turret.Target);
 		Vector3 toBoat = level.Boat.transform.position - Play.Find(level, "Top").position;
 		toBoat.y = 0;
 		Assert.Equal(0, Play.Angle(Play.Find(level, "Top").forward, toBoat), 1);
+		// on a turned base the canon still pitches up for the drop, without rolling
+		Transform canon = level.Enemy.transform.Search("Canon");
+		Assert.Equal(0, canon.right.y, 3);
+		Assert.True(canon.forward.y > (level.Boat.transform.position - canon.position).normalized.y + 0.03f);
 		Assert.True(Play.Shells() >= 1);
 	}
 

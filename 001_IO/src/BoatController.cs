@@ -52,13 +52,14 @@ public class BoatController : MonoBehaviour
 	/// </summary>
 	void FixedUpdate()
 	{
+		forces.Clear();
 		SteerLeftAndRight();
 		ShiftWeight();
 		Move();
 	}
 	/// <summary>
-	/// Applies the force and records it so OnDrawGizmos can draw it; the list is cleared only when
-	/// gizmos are drawn.
+	/// Applies the force and records it so OnDrawGizmos can draw it; the list is cleared each step
+	/// and when gizmos are drawn.
 	/// </summary>
 	void AddForceAtPosition(Vector3 position, Vector3 force, ForceMode forceMode)
 	{

@@ -106,6 +106,7 @@ public class BoatPhysics : MonoBehaviour
 	}
 	void FixedUpdate()
 	{
+		forces.Clear();
 		KeelUpDetection();
 		if(Water == null)
 			return;
@@ -149,7 +150,7 @@ public class BoatPhysics : MonoBehaviour
 			{
 				// The sign of this dot picks which side of the rudder plane the flow is reflected
 				// from.
-				float reflectDot = Vector3.Dot(rdfPoint, rudderFlow);
+				float reflectDot = Vector3.Dot(_rudderFlowPoint.right, rudderFlow);
 				float slash = 1;
 				if(reflectDot < 0)
 					slash = -1;

@@ -8,6 +8,7 @@ public class Projectile : MonoBehaviour
 	public int Damage = 10;
 	public float ExplosionStrength = 100.0f;
 	public float ExplosionRadius = 10.0f;
+	bool _detonated;
 	public void Start()
 	{
 		StartCoroutine("LifeTimer");
@@ -19,11 +20,11 @@ public class Projectile : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Hits on other projectiles or itself are ignored so shells do not destroy each other.
+	/// Hits on other projectiles or itself, and any hit after the shell has detonated, are ignored.
 	/// </summary>
 	public void OnCollisionEnter(Collision collision)
 	{
-		if(collision.gameObject.tag == "Projectile" || collision.gameObject == gameObject)
+		if(_detonated || collision.gameObject.tag == "Projectile" || collision.gameObject == gameObject)
 			return;
 		Damage damage = collision.gameObject.GetComponent<Damage>();
 		if(damage != null){
@@ -41,6 +42,9 @@ public class Projectile : MonoBehaviour
 
 	void DestroyThis()
 	{
+		if(_detonated)
+			return;
+		_detonated = true;
 		audio.PlayOneShot(Detonation);
 		// The half-second delay leaves time for the detonation sound.
 		Destroy(gameObject, 0.5f);

@@ -78,7 +78,7 @@ public class Turret : MonoBehaviour
 
 		// Pitches the canon up by an angle growing with distance, e.g. 20 units at multiplier 0.5
 		// gives 10 degrees, to allow for projectile drop.
-		Canon.Rotate(_transform.right, -distance * CanonOffsetMultiplier);
+		Canon.Rotate(Vector3.right, -distance * CanonOffsetMultiplier);
 
 		if (_firing == false)
 		{
