@@ -85,6 +85,7 @@ public class Level2
 		physics.KeepSpeedFactor = 3;
 		physics.ClampMagnitudeKeepSpeedFactor = 6;
 		physics.FlowFactor = physics.RudderFlowFactor = 100;
+		physics.DampingFactor = 0.25f;
 		boat.AddComponent<BoatController>().MoveStrength = 500;
 		Damage damage = boat.AddComponent<Damage>();
 		damage.healthBarSlider = Obj("HealthBar", boat, Vector3.zero, one).AddComponent<Slider>();

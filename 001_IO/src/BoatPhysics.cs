@@ -135,9 +135,9 @@ public class BoatPhysics : MonoBehaviour
 					}
 
 					Vector3 pointVelocity = rigidbody.GetPointVelocity(pos);
-					// Damping opposes the point's own velocity; force stays zero when no flow is
-					// found there.
-					Vector3 damping = -pointVelocity + force * DampingFactor * rigidbody.mass;
+					// Damping opposes the point's velocity relative to the flow, scaled by
+					// DampingFactor and mass; force stays zero when no flow is found there.
+					Vector3 damping = (-pointVelocity + force) * DampingFactor * rigidbody.mass;
 
 					Vector3 totalForce = damping + h * buoyance;
 					AddForceAtPosition (pos, totalForce, ForceMode.Force);

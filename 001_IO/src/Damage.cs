@@ -8,6 +8,7 @@ public class Damage : MonoBehaviour, IHasHealth {
 
 	public Slider healthBarSlider;
 	public GameObject DeathReplacer;
+	bool dead;
   
   // Use this for initialization
   void Start () {
@@ -30,8 +31,10 @@ public class Damage : MonoBehaviour, IHasHealth {
 			healthBarSlider.value = CurrentHP;
 		}
 
-		// CurrentHP is never clamped, so an overshooting hit still counts and leaves it negative.
-		if(CurrentHP <= 0) {
+		// CurrentHP is never clamped, so an overshooting hit still counts and leaves it negative;
+		// death comes once, though Destroy waits for the end of the frame.
+		if(CurrentHP <= 0 && !dead) {
+			dead = true;
 			if(gameObject.tag == "Boat") {
 				Application.Quit();
 			}

@@ -90,7 +90,7 @@ public partial class Flowfield : MonoBehaviour
 		TexDebug2 = new Texture2D(W, H, TextureFormat.RGB24, false, true);
 
 		debug1.material.mainTexture = TexDebug1;
-		debug2.material.mainTexture = TexDebug1;
+		debug2.material.mainTexture = TexDebug2;
 	}
 
 	void ToIJ(Vector3 worldPos, out int i, out int j)
@@ -441,7 +441,7 @@ public partial class Flowfield : MonoBehaviour
 		set_inputspeed(u, v);
 
 		advect(BoundaryMode.INVERT_V, u, u0, u0, v0, dt); SWAP(ref u0, ref u);
-		advect(BoundaryMode.INVERT_H, v, v0, u0, v0, dt); SWAP(ref v0, ref v);
+		advect(BoundaryMode.INVERT_H, v, v0, u, v0, dt); SWAP(ref v0, ref v);	// u holds the velocity from before advection
 
 		project(u0, v0, u, v);
 
@@ -477,8 +477,8 @@ public partial class Flowfield : MonoBehaviour
 
 					if (c.b < OUT)
 					{
-						// Jacobi-style relaxation over 20 passes.
-						x[IX(i, j)] = (x0[IX(i, j)] + a * (x0[IX(i - 1, j)] + x0[IX(i + 1, j)] + x0[IX(i, j - 1)] + x0[IX(i, j + 1)])) / (1 + 4 * a);
+						// Gauss-Seidel relaxation over 20 passes.
+						x[IX(i, j)] = (x0[IX(i, j)] + a * (x[IX(i - 1, j)] + x[IX(i + 1, j)] + x[IX(i, j - 1)] + x[IX(i, j + 1)])) / (1 + 4 * a);
 					}
 				}
 			set_bnd(b, x);

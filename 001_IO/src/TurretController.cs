@@ -85,8 +85,8 @@ public class TurretController : MonoBehaviour
 			inputAxis = I.TurretControlLeftStick.StickValue.x;
 		}
 
-		// Runs in Update but scales by fixedDeltaTime, so turn speed follows frame rate.
-		float angle = inputAxis * TurnSpeed * Time.fixedDeltaTime * -1.0f;
+		// Runs in Update, so it scales by the frame's deltaTime.
+		float angle = inputAxis * TurnSpeed * Time.deltaTime * -1.0f;
 
 		// A step that would pass the limit is dropped whole, so the angle stays within
 		// ±maxTurnAngle.
@@ -107,7 +107,7 @@ public class TurretController : MonoBehaviour
 			inputAxis = I.TurretControlRightStick.StickValue.y;
 		}
 		
-		float angle = inputAxis * UpDownSpeed * Time.fixedDeltaTime * -1.0f;
+		float angle = inputAxis * UpDownSpeed * Time.deltaTime * -1.0f;
 
 		// Steps past either limit are rejected, so BottomMaxAngle must be below UpperMaxAngle or
 		// the cannon cannot move.
