@@ -31,7 +31,7 @@ public class CannonAim : MonoBehaviour {
 		Vector3 fireDirection = planeDirection.normalized;
 		// Elevation angle above horizontal, e.g. a direction of (1,1,0) gives 45 degrees and one
 		// below the horizon a negative angle.
-		float angle = Mathf.Rad2Deg * Mathf.Atan2(Vector3.Dot(Vector3.up, dir), planeDirection.magnitude);
+		float angle = Mathf.Rad2Deg * Mathf.Atan2(planeNormal.y, planeDirection.magnitude);
 		
 		
 		Vector3 shootVelocity = dir * power;
