@@ -111,18 +111,18 @@ public class BoatController : MonoBehaviour
 		// Left input pushes at the right roll point and right input at the left one; zero input
 		// applies nothing.
 		if(inputAxis < 0.0f){
-			Vector3 newPosOnRigidBody = _rollForceRight.right * WeightShiftStrength * inputAxis * Time.fixedDeltaTime;
+			Vector3 rollForce = _rollForceRight.right * WeightShiftStrength * inputAxis * Time.fixedDeltaTime;
 
-			forces.Add (new Vector3[] { _rollForceRight.position, newPosOnRigidBody });
-			rigidbody.AddForceAtPosition(newPosOnRigidBody, _rollForceRight.position, ForceMode.Force);
+			forces.Add (new Vector3[] { _rollForceRight.position, rollForce });
+			rigidbody.AddForceAtPosition(rollForce, _rollForceRight.position, ForceMode.Force);
 		}
 		else if(inputAxis > 0.0f){
 			// The extra minus keeps the force pointing the same way as in the other branch
 			// relative to each point's right axis.
-			Vector3 newPosOnRigidBody = _rollForceLeft.right * WeightShiftStrength * inputAxis * -1.0f  * Time.fixedDeltaTime;
+			Vector3 rollForce = _rollForceLeft.right * WeightShiftStrength * inputAxis * -1.0f  * Time.fixedDeltaTime;
 			
-			forces.Add (new Vector3[] { _rollForceLeft.position, newPosOnRigidBody });
-			rigidbody.AddForceAtPosition(newPosOnRigidBody, _rollForceLeft.position, ForceMode.Force);
+			forces.Add (new Vector3[] { _rollForceLeft.position, rollForce });
+			rigidbody.AddForceAtPosition(rollForce, _rollForceLeft.position, ForceMode.Force);
 		}
 	}
 	public void OnDrawGizmos()

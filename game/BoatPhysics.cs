@@ -151,10 +151,10 @@ public class BoatPhysics : MonoBehaviour
 				// The sign of this dot picks which side of the rudder plane the flow is reflected
 				// from.
 				float reflectDot = Vector3.Dot(_rudderFlowPoint.right, rudderFlow);
-				float slash = 1;
+				float sign = 1;
 				if(reflectDot < 0)
-					slash = -1;
-				Vector3 refForce = Vector3.Reflect(rudderFlow, _rudderFlowPoint.right * slash);
+					sign = -1;
+				Vector3 refForce = Vector3.Reflect(rudderFlow, _rudderFlowPoint.right * sign);
 
 				AddForceAtPosition (rdfPoint, refForce * Time.fixedDeltaTime * RudderFlowFactor, ForceMode.Force);
 			}

@@ -27,7 +27,7 @@ public partial class Flowfield : MonoBehaviour
 	public MeshRenderer water;
 
 	//Calculation
-	private Color[] ouput;
+	private Color[] output;
 
 	public Texture2D TexFlow;
 
@@ -69,7 +69,7 @@ public partial class Flowfield : MonoBehaviour
 
 	string txt = string.Empty;
 
-	private void DebugTex(Texture2D texx, float[] d, float[] v)
+	private void DebugTex(Texture2D tex, float[] d, float[] v)
 	{
 		for (int i = 0; i < W; i++)
 			for (int j = 0; j < H; j++)
@@ -78,8 +78,8 @@ public partial class Flowfield : MonoBehaviour
 				debug[ArrPos] = new Color(d[ArrPos], v[ArrPos], -v[ArrPos]);
 			}
 
-		texx.SetPixels(debug);
-		texx.Apply();
+		tex.SetPixels(debug);
+		tex.Apply();
 	}
 
 	void InitDebug()
@@ -157,7 +157,7 @@ public partial class Flowfield : MonoBehaviour
 	{
 		WH = W * H;
 
-		ouput = new Color[WH];
+		output = new Color[WH];
 
 		u = new float[WH];
 		v = new float[WH];
@@ -289,13 +289,13 @@ public partial class Flowfield : MonoBehaviour
 				ArrPos = IX(i, j);
 				// Maps velocity from -1..1 to the 0..1 colour range; the prev buffers are cleared
 				// after each step.
-				ouput[ArrPos] = new Color(u[ArrPos] * 0.5f + 0.5f, v[ArrPos] * 0.5f + 0.5f, dens[ArrPos]);
+				output[ArrPos] = new Color(u[ArrPos] * 0.5f + 0.5f, v[ArrPos] * 0.5f + 0.5f, dens[ArrPos]);
 				dens_prev[ArrPos] = 0;
 				u_prev[ArrPos] = 0;
 				v_prev[ArrPos] = 0;
 			}
 
-		TexFlow.SetPixels(ouput);
+		TexFlow.SetPixels(output);
 		TexFlow.Apply();
 		// The next step uses this frame's delta time.
 		dt = Time.deltaTime;
