@@ -34,8 +34,6 @@ public class CannonAim : MonoBehaviour {
 		float angle = Mathf.Rad2Deg * Mathf.Atan2(planeNormal.y, planeDirection.magnitude);
 		
 		
-		Vector3 shootVelocity = dir * power;
-		
 		float timeElapsed = 0;
 		
 		Trajectory.SetPosition(0, o);

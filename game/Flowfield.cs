@@ -389,7 +389,7 @@ public partial class Flowfield : MonoBehaviour
 		c.g = (byte)Mathf.Clamp((vel.z / 2 * 256f + 128f), 0, 255);
 		c.b = SOURCE;
 
-		input[IX(i, j)] = c; ;
+		input[IX(i, j)] = c;
 	}
 
 	void set_inputspeed(float[] u, float[] v)

@@ -96,7 +96,7 @@ public class TurretController : MonoBehaviour
 
 		currentTurnAngle += angle;
 		//isLocal to fix the "windmill" of the Boat
-		_turret.Rotate(Vector3.up * -1.0f, angle, Space.Self);
+		_turret.Rotate(Vector3.down, angle, Space.Self);
 	}
 
 	void UpDown()
@@ -117,6 +117,6 @@ public class TurretController : MonoBehaviour
 		currentCanonAngle += angle;
 
 		//isLocal to fix the "windmill" of the Cannon
-		_canon.Rotate(Vector3.right * -1.0f, angle, Space.Self);
+		_canon.Rotate(Vector3.left, angle, Space.Self);
 	}
 }

@@ -62,7 +62,7 @@ public class WaterGenerator : BaseGenerator
 				//Set land to bright blue
 				if (gridBool[i, j])
 				{
-					Flowfield.SetInput(ii, jj, new Color32(128, 128, 240, 255));
+					Flowfield.SetInput(ii, jj, new Color32(128, 128, Flowfield.BLOCKER, 255));
 				}
 
 				//Don't set sea input
@@ -76,7 +76,7 @@ public class WaterGenerator : BaseGenerator
 				else
 				{
 					// Blue 0 marks a free cell whose velocity the simulation computes.
-					Flowfield.SetInput(ii, jj, new Color32(128, 128, 0, 255));
+					Flowfield.SetInput(ii, jj, new Color32(128, 128, Flowfield.FREE, 255));
 				}
 			}
 		// Must follow all SetInput calls so blocker cells get neighbour bits from the final input.
