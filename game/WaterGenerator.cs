@@ -47,7 +47,7 @@ public class WaterGenerator : BaseGenerator
 	{
 		//Wait for water update
 		yield return null;
-		// Waits three frames before writing, per the comment, for the water to update first.
+		// Waits three frames before writing, for the water to update first.
 		yield return null;
 		yield return null;
 

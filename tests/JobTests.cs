@@ -3,7 +3,7 @@ using UnityEngine;
 using XInputDotNetPure;
 using Xunit;
 
-/// <summary>One test a job of ../shared/JOBS.md, in its order.</summary>
+/// <summary>One test for each thing the game does, played through the example's Level2.</summary>
 public class JobTests
 {
 	[Fact]
